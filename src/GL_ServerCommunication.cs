@@ -1,12 +1,46 @@
 using UnityEngine;
+using UnityEngine.Networking;
 using System;
+using System.Collections;
 
 /// <summary>
-/// Maps request types to endpoints and routes responses back to the window ad.
+/// Sends requests, maps request types to endpoints and routes responses back to the window ad.
 /// </summary>
 public class GL_ServerCommunication
 {
-    private string _baseURL = "https://sdk-a.appcoachs.com/v1";
+    // The setting GAME_AD_SERVER_URL (environment) points the requests at another server.
+    private string _baseURL = Environment.GetEnvironmentVariable("GAME_AD_SERVER_URL") ?? "https://sdk-a.appcoachs.com/v1";
+
+    public void SendGet(WA_Offer info)
+    {
+        string url = GetURL(EPostType.FetchAD) + "?package_name=" + info.package_name + "&platform=" + info.platform;
+        Singleton.Instance.m_SmallAdMgr.StartCoroutine(Send(UnityWebRequest.Get(url), EPostType.FetchAD));
+    }
+
+    public void SendPost(EPostType type, string json)
+    {
+        UnityWebRequest www = UnityWebRequest.Post(GetURL(type), json);
+        www.SetRequestHeader("Content-Type", "application/json");
+        Singleton.Instance.m_SmallAdMgr.StartCoroutine(Send(www, type));
+    }
+
+    private IEnumerator Send(UnityWebRequest www, EPostType type)
+    {
+        using (www)
+        {
+            yield return www.SendWebRequest();
+
+            // A network error is logged and gets no callback; an HTTP error reply is still parsed.
+            if (www.isNetworkError)
+            {
+                Debug.Log(www.error);
+            }
+            else
+            {
+                ParseCallBack(www.downloadHandler.text, type);
+            }
+        }
+    }
 
     private string GetURL(EPostType type)
     {

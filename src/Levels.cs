@@ -56,7 +56,7 @@ public static class Levels
         }
         else if (level.IsHidden)
         {
-            return NextNormal(0, level.ThemeId);
+            return NextNormal(-1, level.ThemeId);
         }
         else if (level.IsPay)
         {
@@ -113,7 +113,7 @@ public static class Levels
         }
         // With no unfinished level left in the group, falls back to the first unfinished normal
         // level of the same theme.
-        return NextNormal(0, Pays[index].ThemeId);
+        return NextNormal(-1, Pays[index].ThemeId);
     }
 
     public static void Load()

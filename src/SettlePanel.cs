@@ -133,7 +133,7 @@ public class SettlePanel : PanelBase<SettlePanel>
                 go.GetComponent<Image>().overrideSprite = firstFragIcon.overrideSprite;
                 Destroy(go.GetComponent<Animator>());
                 // Jump height falls by one per icon: 3 for the first, 2 for the second.
-                DOTween.Sequence().Append(go.transform.DOJump(PanelBase<GamePanel>.Instance.homeBtn.transform.position, 3 - i, 1, 0.65F))
+                DOTween.Sequence().Append(go.transform.DOJump(PanelBase<GamePanel>.Instance.homeBtn.transform.position, 3 - idx, 1, 0.65F))
                     .Join(go.transform.DOScale(0.1F, 0.65F))
                     .OnComplete(() =>
                 {

@@ -10,11 +10,17 @@ public static class Host
     public const float Frame = 1f / 30f;
 
     /// <summary>
-    /// Player settings and the scene: a main camera, the "Canvas" that holds only panels, and the
-    /// GameControl object with its level root and sphere parameters. GameControl wakes here.
+    /// Player settings (and the ad server setting) and the scene: a main camera, the "Canvas" that
+    /// holds only panels, and the GameControl object with its level root and sphere parameters.
+    /// GameControl wakes here.
     /// </summary>
     public static GameControl BuildScene(string dataPath)
     {
+        // The cross-promotion ad asks this machine (stubs/AdServer) unless the setting names a server.
+        if (Environment.GetEnvironmentVariable("GAME_AD_SERVER_URL") == null)
+        {
+            Environment.SetEnvironmentVariable("GAME_AD_SERVER_URL", "http://127.0.0.1:5080/v1");
+        }
         Application.identifier = Identifier;
         Application.persistentDataPath = dataPath;
         Screen.width = 1080;
@@ -49,10 +55,6 @@ public static class Host
             if (args[i] == "--seconds") seconds = float.Parse(args[i + 1]);
         }
         Directory.CreateDirectory(data);
-        if (Environment.GetEnvironmentVariable("GAME_AD_SERVER_URL") == null)
-        {
-            Environment.SetEnvironmentVariable("GAME_AD_SERVER_URL", "http://127.0.0.1:5080/v1");
-        }
 
         GameControl control = BuildScene(data);
         float nextTouch = 1;
@@ -69,6 +71,11 @@ public static class Host
                 }
             }
         }
-        Debug.Log($"Host: played {seconds}s, level {Caches.info.CurrLevel}, state {control.GameState}");
+        string shown = "";
+        foreach (Transform panel in GameObject.Find("Canvas").transform)
+        {
+            if (panel.gameObject.activeSelf) shown += " " + panel.name;
+        }
+        Debug.Log($"Host: played {seconds}s, level {Caches.info.CurrLevel}, state {control.GameState}, shown:{shown}");
     }
 }

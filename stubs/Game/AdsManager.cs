@@ -4,9 +4,7 @@ using UnityEngine;
 
 public interface IAdsListener
 {
-    void OnAdAvailable(string param);
     void OnAdClicked(string param);
-    void OnAdImpressed(string param);
     void OnAdShowFailed(string param);
     void OnAdClosed(string param);
     void OnAdPlayCompleted(string param);

@@ -7,9 +7,9 @@ using System.Text.Json.Serialization;
 
 namespace UnityEngine;
 
-public enum SystemLanguage { Chinese, English, French, German, Japanese, Korean, Spanish, ChineseSimplified, ChineseTraditional, Unknown }
+public enum SystemLanguage { English, ChineseSimplified }
 
-public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 // Player settings: the host and tests set them.
 public static class Application
@@ -63,7 +63,6 @@ public static class Time
     internal static double s_Time;
     public static float time => (float)s_Time;
     public static float deltaTime { get; internal set; }
-    public static float fixedDeltaTime { get; set; } = 0.02f;
     public static int frameCount { get; internal set; }
 }
 
@@ -113,14 +112,9 @@ public static class PlayerPrefs
     }
 
     public static int GetInt(string key, int defaultValue = 0) => Data.Ints.TryGetValue(key, out var v) ? v : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => Data.Floats.TryGetValue(key, out var v) ? v : defaultValue;
     public static string GetString(string key, string defaultValue = "") => Data.Strings.TryGetValue(key, out var v) ? v : defaultValue;
     public static void SetInt(string key, int value) { Remove(key); s_Store.Ints[key] = value; Save(); }
-    public static void SetFloat(string key, float value) { Remove(key); s_Store.Floats[key] = value; Save(); }
     public static void SetString(string key, string value) { Remove(key); s_Store.Strings[key] = value ?? ""; Save(); }
-    public static bool HasKey(string key) { var d = Data; return d.Ints.ContainsKey(key) || d.Floats.ContainsKey(key) || d.Strings.ContainsKey(key); }
-    public static void DeleteKey(string key) { Remove(key); Save(); }
-    public static void DeleteAll() { Remove(null); s_Store = new Store(); Save(); }
     static void Remove(string key)
     {
         var d = Data;

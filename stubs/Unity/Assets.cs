@@ -1,6 +1,5 @@
 // Plain stand-in for Unity's asset types (blank placeholders: no pixels, samples or shaders).
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine;
 
@@ -19,7 +18,6 @@ public class Texture2D : Texture
 public class Sprite : Object
 {
     public Texture2D texture { get; internal set; } = new Texture2D(100, 100);
-    public Rect rect => new Rect(0, 0, texture.width, texture.height);
 }
 
 public class Shader : Object
@@ -32,7 +30,6 @@ public class Material : Object
     Dictionary<string, Color> m_Colors = new();
 
     public Material() { }
-    public Material(Shader shader) { this.shader = shader; }
     public Material(Material source)
     {
         name = source.name;
@@ -41,27 +38,18 @@ public class Material : Object
     }
 
     public Shader shader { get; set; } = Shader.Find("Standard");
-    public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
     public void SetColor(string name, Color value) { m_Colors[name] = value; }
-    public Color GetColor(string name) => m_Colors.TryGetValue(name, out var c) ? c : Color.white;
 
     internal override Object CloneAsset() => new Material(this);
 }
 
 public class TextAsset : Object
 {
-    internal byte[] m_Bytes;
-    public TextAsset() : this("") { }
     public TextAsset(string text) { this.text = text; }
     public string text { get; }
-    public byte[] bytes => m_Bytes ?? Encoding.UTF8.GetBytes(text);
 }
 
-// A placeholder clip lasts one second.
-public class AudioClip : Object
-{
-    public float length { get; set; } = 1f;
-}
+public class AudioClip : Object { }
 
 public class RuntimeAnimatorController : Object { }
 

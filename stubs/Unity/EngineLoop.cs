@@ -131,10 +131,6 @@ public static class EngineLoop
     // --- Invoke / InvokeRepeating ---
     internal static void AddInvoke(MonoBehaviour target, string method, float time, float rate) =>
         s_Invokes.Add(new Invocation { target = target, method = method, due = Time.s_Time + time, rate = rate });
-    internal static void CancelInvoke(MonoBehaviour target, string method)
-    {
-        foreach (var i in s_Invokes) if (i.target == target && (method == null || i.method == method)) i.done = true;
-    }
     static void RunInvokes()
     {
         foreach (var i in s_Invokes.ToArray())

@@ -24,7 +24,6 @@ public abstract class UnityEventBase
 
     internal void Add(Delegate d) { m_Listeners.Add(d); }
     internal void Remove(Delegate d) { m_Listeners.Remove(d); }
-    public void RemoveAllListeners() { m_Listeners.Clear(); }
 
     // Persistent listeners first, then the ones added in code.
     internal Delegate[] Prepare(params object[] args)
@@ -51,7 +50,6 @@ public abstract class UnityEventBase
 public class UnityEvent : UnityEventBase
 {
     public void AddListener(UnityAction call) { Add(call); }
-    public void RemoveListener(UnityAction call) { Remove(call); }
     public void Invoke() { foreach (UnityAction d in Prepare()) d(); }
 }
 
@@ -67,6 +65,5 @@ public class UnityEvent<T0> : UnityEventBase
 public class UnityEvent<T0, T1> : UnityEventBase
 {
     public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-    public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
     public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in Prepare(arg0, arg1)) d(arg0, arg1); }
 }

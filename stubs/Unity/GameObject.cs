@@ -61,8 +61,7 @@ public sealed class GameObject : Object
         }
         foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
         {
-            foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                if (t != null && GetComponent(t) == null) AddComponent(t);
+            if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
         }
         var c = (Component)Activator.CreateInstance(componentType, true);
         c.m_GameObject = this;
@@ -90,12 +89,6 @@ public sealed class GameObject : Object
     {
         foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
         return null;
-    }
-    public T[] GetComponents<T>()
-    {
-        var r = new List<T>();
-        foreach (var c in m_Components) if (c is T t) r.Add(t);
-        return r.ToArray();
     }
     // This object and all below it, depth first.
     internal List<GameObject> Tree(List<GameObject> r = null)
@@ -148,6 +141,5 @@ public class Component : Object
     public Transform transform => m_GameObject.m_Transform;
 
     public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-    public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
     public void SendMessageUpwards(string methodName, object value = null) => m_GameObject.SendMessageUpwards(methodName, value);
 }

@@ -44,8 +44,6 @@ public class MonoBehaviour : Behaviour
 
     public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
     public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-    public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-    public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
 
     public Coroutine StartCoroutine(IEnumerator routine)
     {

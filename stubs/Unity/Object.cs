@@ -21,8 +21,6 @@ public class Object
         set { if (this is Component c && c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
     }
 
-    public int GetInstanceID() => m_Id;
-
     static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
     public static bool operator ==(Object a, Object b)
     {
@@ -37,14 +35,9 @@ public class Object
 
     public static void Destroy(Object obj) => Destroy(obj, 0f);
     public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineLoop.ScheduleDestroy(obj, t); }
-    public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
     public static void DontDestroyOnLoad(Object target) { } // one scene only: nothing to keep
 
-    public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, true);
-    public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false);
-    public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Cloner.Instantiate(original, parent, worldPositionStays);
     public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, true);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false);
     public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays);
 
     // Copy of a non-GameObject asset (Material overrides to copy its properties).

@@ -1,5 +1,5 @@
 // Plain stand-in for Unity IAP's UnityEngine.Purchasing namespace (the store itself is stubs/Game/IAPManager).
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { }
 }

@@ -18,7 +18,6 @@ public static class Resources
     public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
     public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-    public static Object Load(string path) => Load(path, typeof(Object));
     public static Object Load(string path, Type systemTypeInstance)
     {
         var type = systemTypeInstance;
@@ -73,7 +72,7 @@ public static class Resources
             return Load(path, type);
         }
         Object r;
-        if (type == typeof(TextAsset)) r = new TextAsset(File.ReadAllText(file)) { m_Bytes = File.ReadAllBytes(file) };
+        if (type == typeof(TextAsset)) r = new TextAsset(File.ReadAllText(file));
         else if (type == typeof(Texture) || type == typeof(Texture2D)) r = new Texture2D(100, 100);
         else if (type.IsAbstract || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return null;
         else r = (Object)Activator.CreateInstance(type, true);

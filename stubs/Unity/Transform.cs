@@ -5,7 +5,7 @@ using N = System.Numerics;
 
 namespace UnityEngine;
 
-public enum Space { World, Self }
+public enum Space { Self }
 
 public class Transform : Component, IEnumerable
 {
@@ -22,7 +22,6 @@ public class Transform : Component, IEnumerable
     }
 
     public Transform parent { get => m_Parent; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays)
     {
         if (ReferenceEquals(p, m_Parent)) return;
@@ -74,7 +73,6 @@ public class Transform : Component, IEnumerable
         return t;
     }
 
-    public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
     public void SetSiblingIndex(int index)
     {
         if (m_Parent == null) return;
@@ -119,7 +117,6 @@ public class Transform : Component, IEnumerable
         get => m_Parent == null ? m_Rot : m_Parent.rotation * m_Rot;
         set => localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
     }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     internal Vector3 lossyScale => m_Parent == null ? m_Scale : Vector3.Scale(m_Parent.lossyScale, m_Scale);
 
     public void RotateAround(Vector3 point, Vector3 axis, float angle)

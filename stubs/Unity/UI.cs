@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;
@@ -63,11 +63,9 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
-        [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
         // The target graphic if it is an Image, else the Image on this object.
         public Image image

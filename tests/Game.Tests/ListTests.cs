@@ -214,6 +214,9 @@ public class ListTests
         Assert.True(GameScene.Showing<NewbieTip2Panel>() && Caches.info.IsNewbie2);
         GameScene.Run(0.1f);
         Assert.True(NewbieTip2Panel.Instance.hand.gameObject.activeSelf);
+        Input.Tap();
+        GameScene.Run(GameScene.Frame);
+        Assert.False(GameScene.Showing<NewbieTip2Panel>());
 
         GameScene.Start(s => { GameScene.NewbieDone(s); s.IsNewbieHome = false; for (int i = 4; i <= 10; i++) s.ArchLevels.Add(i); });
         HomePanel.Instance.Show(0);

@@ -43,9 +43,8 @@ public class Ball : MonoBehaviour
 }
 
 /// <summary>
-/// The player's line drawing; the width comes from the level's brush size.
+/// The player's line drawing, shared by the ball and its help balls.
 /// </summary>
 public class DrawLine : MonoBehaviour
 {
-    public float width;
 }

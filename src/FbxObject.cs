@@ -21,10 +21,9 @@ public class FbxObject : MonoBehaviour
     {
         var go = Object.Instantiate(Resources.Load<GameObject>("Models/" + level.File), parent, false);
         var obj = go.GetComponent<FbxObject>();
-        // The level's settings reach the model here: path colour, ball start, line width.
+        // The level's settings reach the model here: path colour and ball start.
         obj.path.GetComponent<Renderer>().material.SetColor("_Color", level.Color);
         obj.ball.transform.localPosition = level.Position;
-        obj.ball.DrawLine.width = level.BrushWidth;
         return obj;
     }
 

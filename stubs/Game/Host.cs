@@ -38,7 +38,24 @@ public static class Host
         control.sphereParams = sphere.AddComponent<SphereParams>();
         control.sphereParams.Rigidbody = sphere.AddComponent<Rigidbody>();
         host.SetActive(true);
+        // The cross-promotion ad manager is kept from the start, so its fetch runs at start.
+        _ = Singleton.Instance.m_SmallAdMgr;
         return control;
+    }
+
+    /// <summary>
+    /// Touches the first cube left in the level, as the physics would report the ball touching it.
+    /// </summary>
+    public static void TouchCube(GameControl control)
+    {
+        foreach (Transform cube in control.fbx.ball.Cube.transform)
+        {
+            if (cube.gameObject.activeSelf)
+            {
+                control.fbx.ball.gameObject.SendMessage("OnTriggerEnter", cube.GetComponent<Collider>());
+                return;
+            }
+        }
     }
 
     /// <summary>
@@ -64,11 +81,7 @@ public static class Host
             if (t >= nextTouch && control.GameState == GameState.Start && control.fbx != null)
             {
                 nextTouch = t + 1;
-                Transform cubes = control.fbx.ball.Cube.transform;
-                if (cubes.childCount > 0)
-                {
-                    control.fbx.ball.gameObject.SendMessage("OnTriggerEnter", cubes.GetChild(0).GetComponent<Collider>());
-                }
+                TouchCube(control);
             }
         }
         string shown = "";

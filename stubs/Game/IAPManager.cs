@@ -15,7 +15,7 @@ public class IAPManager : Mono_Singleton_DontDestroyOnLoad<IAPManager>
     {
         int ticket = ++pending;
         var loading = PanelBase<LoadingPanel>.Instance;
-        loading.Show(() => { if (ticket == pending) pending++; });
+        loading.Show();
         StartCoroutine(Answer(id, loading, ticket));
     }
 

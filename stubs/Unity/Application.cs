@@ -85,7 +85,6 @@ public static class PlayerPrefs
     class Store
     {
         public Dictionary<string, int> Ints = new();
-        public Dictionary<string, float> Floats = new();
         public Dictionary<string, string> Strings = new();
     }
 
@@ -118,9 +117,7 @@ public static class PlayerPrefs
     static void Remove(string key)
     {
         var d = Data;
-        if (key == null) return;
         d.Ints.Remove(key);
-        d.Floats.Remove(key);
         d.Strings.Remove(key);
     }
     public static void Save() => File.WriteAllText(Path.Combine(Dir(), "PlayerPrefs.json"), JsonSerializer.Serialize(s_Store, s_Options));

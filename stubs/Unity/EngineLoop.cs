@@ -42,7 +42,6 @@ public static class EngineLoop
         }
         s_Coroutines.RemoveAll(c => c.m_Done);
         foreach (Action<float> h in Tick?.GetInvocationList() ?? new Delegate[0]) Guard(() => h(deltaTime));
-        Phase("LateUpdate");
         RunDestroys();
         Input.EndFrame();
     }

@@ -36,10 +36,8 @@ namespace UnityEngine.Networking
         }
 
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
 
@@ -74,11 +72,9 @@ namespace UnityEngine.Networking
                 }
                 using var resp = await s_Client.SendAsync(req).ConfigureAwait(false);
                 downloadHandler.data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                responseCode = (long)resp.StatusCode;
-                if (responseCode >= 400)
+                if ((int)resp.StatusCode >= 400)
                 {
-                    isHttpError = true;
-                    error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+                    error = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }
             catch (Exception e)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -14,6 +13,7 @@ using UnityEngine.UI;
 public static class GameScene
 {
     public const float Frame = Host.Frame;
+    static string dir;
 
     /// <summary>
     /// Resets the scene and the game's static tables, optionally writes a save, builds the scene
@@ -22,7 +22,12 @@ public static class GameScene
     public static GameControl Start(Action<CacheInfo> save = null)
     {
         Reset();
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        // A new save folder each start (the previous one is removed).
+        if (dir != null && Directory.Exists(dir))
+        {
+            Directory.Delete(dir, true);
+        }
+        dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         if (save != null)
         {
@@ -93,15 +98,9 @@ public static class GameScene
     /// </summary>
     public static void ClearCubes(GameControl control, float settle = 3f)
     {
-        Ball ball = control.fbx.ball;
-        var cubes = new List<Collider>();
-        foreach (Transform cube in ball.Cube.transform)
+        for (int left = control.fbx.ball.CubRemains; left > 0; left--)
         {
-            cubes.Add(cube.GetComponent<Collider>());
-        }
-        foreach (Collider cube in cubes)
-        {
-            ball.gameObject.SendMessage("OnTriggerEnter", cube);
+            Host.TouchCube(control);
         }
         Run(settle);
     }

@@ -45,8 +45,7 @@ public class LevelTests
     {
         for (; n > 0; n--)
         {
-            var b = c.fbx.ball;
-            b.gameObject.SendMessage("OnTriggerEnter", b.Cube.transform.GetChild(0).GetComponent<Collider>());
+            Host.TouchCube(c);
             S.Run(S.Frame);
         }
     }

@@ -152,8 +152,7 @@ public class ServiceTests
     static GamePanel HelpShown(GameControl control)
     {
         GameScene.UntilStart(control);
-        Ball ball = control.fbx.ball;
-        ball.gameObject.SendMessage("OnTriggerEnter", ball.Cube.transform.GetChild(0).GetComponent<Collider>());
+        Host.TouchCube(control);
         GameScene.Run(GameScene.Frame);
         return PanelBase<GamePanel>.Instance;
     }
@@ -204,10 +203,9 @@ public class ServiceTests
     // A start where level 29 is finished, with the ad manager made for the server at url.
     static SmallAdMgr Promo(string url)
     {
-        GameScene.Start(s => { GameScene.NewbieDone(s); s.ArchLevels.Add(29); });
         string old = Environment.GetEnvironmentVariable("GAME_AD_SERVER_URL");
         Environment.SetEnvironmentVariable("GAME_AD_SERVER_URL", url);
-        try { return Singleton.Instance.m_SmallAdMgr; }
+        try { GameScene.Start(s => { GameScene.NewbieDone(s); s.ArchLevels.Add(29); }); return Singleton.Instance.m_SmallAdMgr; }
         finally { Environment.SetEnvironmentVariable("GAME_AD_SERVER_URL", old); }
     }
 

@@ -238,7 +238,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
     }
     private bool IsVaildParams(string param)
     {
-        if (_isDisplaying && param.IndexOf(param, System.StringComparison.OrdinalIgnoreCase) >= 0)
+        if (_isDisplaying && param.IndexOf(adSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
         {
             return true;
         }

@@ -181,6 +181,28 @@ public class ServiceTests
         Assert.Empty(control.fbx.helpBalls);
     }
 
+    [Fact]
+    public void AButtonLeftDisplayingByAnUnansweredAdIsNotPaidByAnotherSitesAd()
+    {
+        GameControl control = GameScene.Start(s =>
+        {
+            GameScene.NewbieDone(s);
+            s.ArchLevels.AddRange(new[] { 4, 5 });
+            s.IsFreeHelped = true;
+        });
+        control.ChooseLevel(6);
+        PanelBase.PopToEnd();
+        GamePanel game = HelpShown(control);
+        GameScene.Run(3);
+        GameScene.Press(game.helpBtn);
+        GameScene.Press(GameScene.Child(PanelBase<AdsPanel>.Instance, "FailedNoCallback"));
+        GameScene.Press(game.boxBtn);
+        GameScene.Press(PanelBase<BoxPanel>.Instance.boxBtn);
+        GameScene.AnswerAd("completed");
+        Assert.False(game.boxBtn.gameObject.activeSelf);
+        Assert.Empty(control.fbx.helpBalls);
+    }
+
     static int FreePort()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);

@@ -184,14 +184,7 @@ public class ServiceTests
     [Fact]
     public void AButtonLeftDisplayingByAnUnansweredAdIsNotPaidByAnotherSitesAd()
     {
-        GameControl control = GameScene.Start(s =>
-        {
-            GameScene.NewbieDone(s);
-            s.ArchLevels.AddRange(new[] { 4, 5 });
-            s.IsFreeHelped = true;
-        });
-        control.ChooseLevel(6);
-        PanelBase.PopToEnd();
+        GameControl control = LevelTests.Go(5, 6, s => s.IsFreeHelped = true);
         GamePanel game = HelpShown(control);
         GameScene.Run(3);
         GameScene.Press(game.helpBtn);

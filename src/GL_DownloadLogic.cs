@@ -32,9 +32,8 @@ public class GL_DownloadLogic
         {
             yield return www.SendWebRequest();
 
-            // Only network errors are filtered; an HTTP error response still gets written to the
-            // file.
-            if (www.isNetworkError)
+            // A network error or an HTTP error reply is logged; neither is written to the file.
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
             }

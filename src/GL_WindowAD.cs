@@ -112,8 +112,9 @@ public class GL_WindowAD
 
     public void CB_FetchAD(string str)
     {
-        // Replaces offerInfo, which VideoDownloadSuccessful later reads as offers[0].
-        offerInfo = JsonUtility.FromJson<WA_CB_OfferInfo>(str);
+        // offerInfo, which VideoDownloadSuccessful later reads as offers[0], is replaced only when
+        // a download starts.
+        WA_CB_OfferInfo offerInfo = JsonUtility.FromJson<WA_CB_OfferInfo>(str);
         if(offerInfo == null)
         {
             return;
@@ -143,6 +144,7 @@ public class GL_WindowAD
         }
         else
         {
+            this.offerInfo = offerInfo;
             Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic.DownloadVideo(newAdInfo.creative_url);
         }
     }

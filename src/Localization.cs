@@ -18,7 +18,7 @@ public class Localization
         LoadLanguages("Localization", mLanguages);
         LoadDictionary(mDefaultLanguage, mDefaultDictionary);
         // Runs last so the default dictionary and language list are in place. An unknown system
-        // language leaves the default active, because mCurrLanguage starts at "English".
+        // language leaves the default active, because mCurrLanguage starts at the default.
         SwitchLanguage(Application.systemLanguage.ToString());
     }
 
@@ -32,7 +32,7 @@ public class Localization
             if (vs.Count == 0) {
                 vs.Add(mDefaultLanguage);
             }
-            mDefaultLanguage = vs[0];
+            mDefaultLanguage = mCurrLanguage = vs[0];
         }
     }
 

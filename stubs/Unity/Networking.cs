@@ -38,6 +38,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
+        public bool isHttpError { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
 
@@ -74,6 +75,7 @@ namespace UnityEngine.Networking
                 downloadHandler.data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 if ((int)resp.StatusCode >= 400)
                 {
+                    isHttpError = true;
                     error = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }

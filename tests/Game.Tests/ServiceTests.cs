@@ -257,6 +257,57 @@ public class ServiceTests
     }
 
     [Fact]
+    public void AnAdVideoTheServerCannotGiveIsNotSavedAndALaterReplyKeepsTheOfferBeingDownloaded()
+    {
+        using var log = new Log();
+        int port = FreePort(), fetches = 0, videos = 0;
+        string v1 = "http://127.0.0.1:" + port + "/v1";
+        var release = new ManualResetEventSlim();
+        // Two fetches give offer 9, the third an error; the first video is not found, the second
+        // waits for release.
+        var server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        new Thread(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext ctx;
+                try { ctx = server.GetContext(); } catch (Exception) { return; }
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    byte[] reply = new byte[1024];
+                    if (ctx.Request.Url.AbsolutePath == "/v1/offer")
+                    {
+                        reply = System.Text.Encoding.UTF8.GetBytes(Interlocked.Increment(ref fetches) <= 2
+                            ? "{\"code\":200,\"offers\":[{\"offer_id\":9,\"offer_name\":\"Nine\",\"creative_url\":\"" + v1 + "/video.mp4\"}]}"
+                            : "{\"code\":400,\"msg\":\"busy\"}");
+                    }
+                    else if (Interlocked.Increment(ref videos) == 1) ctx.Response.StatusCode = 404;
+                    else release.Wait();
+                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                    ctx.Response.Close();
+                });
+            }
+        }) { IsBackground = true }.Start();
+        try
+        {
+            SmallAdMgr mgr = Promo(v1);
+            Until(() => log.Has("404"));
+            Assert.False(mgr.m_IsSaveNetData || mgr.m_DownLoadLogic.IsFileExist());
+            mgr.m_WindowAD.FetchAD();
+            Until(() => videos == 2);
+            mgr.m_WindowAD.FetchAD();
+            Until(() => log.Has("AD Pull Abnormal:  busy"));
+            release.Set();
+            Until(() => mgr.m_IsSaveNetData);
+            Assert.Equal(9, mgr.GetSaveNetData().offer_id);
+            Assert.Equal(1024, new FileInfo(mgr.m_DownLoadLogic._filePath).Length);
+        }
+        finally { release.Set(); server.Stop(); }
+    }
+
+    [Fact]
     public void WithNoAdServerTheCrossPromotionAdShowsTheBuiltInOffer()
     {
         using var log = new Log();

@@ -39,13 +39,13 @@ public class AchieveCell : TableViewCell {
             if (l != null) {
                 Image icon = tf.GetChild(0).GetComponent<Image>();
                 icon.overrideSprite = l.Icon;
-                icon.material = l.IsFinished ? icon.defaultMaterial : (Material)R.MAT_COLORED;
+                icon.material = l.IsFinished ? icon.defaultMaterial : R.MAT_COLORED;
             }
         }
 
         if (ach.IsFinished) {
             checkImg.gameObject.SetActive(true);
-            stateBg.overrideSprite = (Sprite)Reses.Load("UI/di2_chengjiu1");
+            stateBg.overrideSprite = Reses.Load("UI/di2_chengjiu1");
             checkImg.gameObject.SetActive(true);
             ptsTxt.gameObject.SetActive(false);
         } else if (ach.IsCanReceived) {
@@ -54,14 +54,14 @@ public class AchieveCell : TableViewCell {
             ptsTxt.fontSize = 40;
             ptsTxt.color = new Color(0x95 / 255f, 0x6E / 255f, 0x2C / 255f);
             checkImg.gameObject.SetActive(false);
-            stateBg.overrideSprite = (Sprite)Reses.Load("UI/di2_chengjiu2");
+            stateBg.overrideSprite = Reses.Load("UI/di2_chengjiu2");
         } else {
             ptsTxt.gameObject.SetActive(true);
             ptsTxt.text = "+" + ach.Score; 
             ptsTxt.color = new Color(0x55 / 255f, 0x4A / 255f, 0x7B / 255f);
             ptsTxt.fontSize = 66;
             checkImg.gameObject.SetActive(false);
-            stateBg.overrideSprite = (Sprite)Reses.Load("UI/di2_chengjiu3");
+            stateBg.overrideSprite = Reses.Load("UI/di2_chengjiu3");
 
         }
     }
@@ -137,7 +137,7 @@ public class AchievePanel : PanelBase<AchievePanel> {
             replaceAnimator.enabled = false;
             replaceAnimator.enabled = true;
             replaceAnimator.Play(0);
-            GameObject effect = (GameObject)Reses.Instantiate("effect/Prefabs/eff_replace_jiangpai");
+            GameObject effect = Reses.Instantiate("effect/Prefabs/eff_replace_jiangpai");
             effect.transform.SetParent(icon.transform, false);
             this.Invoke(0.25f, () => { UpdateUI(); });
         }

@@ -35,12 +35,12 @@ public class BoxPanel : PanelBase<BoxPanel> {
 		Show();
 		switch (type) {
 			case BoxType.Mail : 
-				this.spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift02_SkeletonData");
+				this.spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift02_SkeletonData");
 				this.spBox.Initialize(true);
 				this.boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc1");
 			break;
 			case BoxType.OnLine :
-				this.spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift_SkeletonData");
+				this.spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift_SkeletonData");
 				this.spBox.Initialize(true);
 				this.boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc");
 			break;
@@ -78,7 +78,7 @@ public class BoxPanel : PanelBase<BoxPanel> {
 			Caches.info.ClearTemps();
 			this.boxInfo.SetActive(false);
 
-			colseBtn.image.overrideSprite = (Sprite)Reses.Load("UI/btn_zhuye");
+			colseBtn.image.overrideSprite = Reses.Load("UI/btn_zhuye");
 
 			this.spBox.transform.localPosition = new Vector3(0, -700, 0);
 			this.Invoke(0.75f, ()=>{

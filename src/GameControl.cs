@@ -339,12 +339,12 @@ public class GameControl : MonoBehaviour {
             // Every third level (index 2, 5, 8, …) and every hidden level get the larger win
             // effect.
             if ((theLevel.Index + 1) % 3 == 0 || theLevel.IsHidden) {
-                Transform tfEffect = (Transform)Reses.Instantiate("effect/Prefabs/eff_win");
+                Transform tfEffect = Reses.Instantiate("effect/Prefabs/eff_win");
                 tfEffect.SetParent(PanelBase<GamePanel>.Instance.transform, false);
                 lastPassEffect = tfEffect.gameObject;
                 this.Invoke(5f, () => DestroyLastPassEffect());
             } else {
-                Transform tfEffect = (Transform)Reses.Instantiate("effect/Prefabs/eff_pass");
+                Transform tfEffect = Reses.Instantiate("effect/Prefabs/eff_pass");
                 tfEffect.SetParent(PanelBase<GamePanel>.Instance.transform, false);
                 lastPassEffect = tfEffect.gameObject;
                 this.Invoke(5f, () => DestroyLastPassEffect());

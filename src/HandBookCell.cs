@@ -69,21 +69,21 @@ public class HandBookCell : TableViewCell
             icon.gameObject.SetActive(false);
             title.gameObject.SetActive(false);
 
-            bg.overrideSprite = (Sprite)Reses.Load(string.Format("UI/hb_new_di{0}", (int)level.Type));
+            bg.overrideSprite = Reses.Load(string.Format("UI/hb_new_di{0}", (int)level.Type));
             // The highlight follows IsOpened, not IsFinished, so a finished level that is not open
             // shows no highlight.
             choosed.gameObject.SetActive(theLevel.IsOpened);//注意完成和打开的差别
 
             if (theLevel.IsFinished || theLevel.IsOpened)//如果完成了或者开启了显示下面的信息
             {
-                icon.overrideSprite = (Sprite)(level.Icon);//设置图片
+                icon.overrideSprite = level.Icon;//设置图片
                 // A finished level keeps its normal material; one that is only open gets the
                 // colored material.
                 icon.material = theLevel.IsFinished ? icon.defaultMaterial : R.MAT_COLORED;
             }
             else
             {
-                icon.overrideSprite = (Sprite)Reses.Load(string.Format("UI/hb_wenhao_{0}", (int)level.Type));//没有开启的时候是问号
+                icon.overrideSprite = Reses.Load(string.Format("UI/hb_wenhao_{0}", (int)level.Type));//没有开启的时候是问号
                 icon.material = icon.defaultMaterial;
             }
 
@@ -96,7 +96,7 @@ public class HandBookCell : TableViewCell
                 // and the early return skips the fragment logic.
                 if (!level.Theme.IsUnlocked)
                 {
-                    icon.overrideSprite = (Sprite)Reses.Load("UI/hb_wenhao_2");
+                    icon.overrideSprite = Reses.Load("UI/hb_wenhao_2");
                     return;
                 }
             }
@@ -121,7 +121,7 @@ public class HandBookCell : TableViewCell
                 {// 已解锁
                     fragInfo.SetActive(true);
                     fragIcon.gameObject.SetActive(true);
-                    fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                    fragIcon.overrideSprite = level.Fragment.Icon;
 
                     fragFinished.gameObject.SetActive(true);
                     fragPlayBtn.gameObject.SetActive(true);
@@ -140,7 +140,7 @@ public class HandBookCell : TableViewCell
                     {
                         fragInfo.SetActive(true);
                         fragIcon.gameObject.SetActive(true);
-                        fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                        fragIcon.overrideSprite = level.Fragment.Icon;
 
                         fragNum.gameObject.SetActive(true);
                         fragNum.text = level.Fragment.ProgressString;
@@ -152,7 +152,7 @@ public class HandBookCell : TableViewCell
                     {
                         fragInfo.SetActive(true);
                         fragIcon.gameObject.SetActive(true);
-                        fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                        fragIcon.overrideSprite = level.Fragment.Icon;
 
                         fragNum.gameObject.SetActive(true);
                         fragNum.text = level.Fragment.ProgressString;
@@ -167,7 +167,7 @@ public class HandBookCell : TableViewCell
         else
         {
             payInfo.SetActive(true);
-            payBg.overrideSprite = (Sprite)level.Pay.Bg;
+            payBg.overrideSprite = level.Pay.Bg;
 
             payTitle.text = level.Pay.Title;
             payDesc.text = level.Pay.Desc;

@@ -24,7 +24,7 @@ public class HandBookPanel : PanelBase<HandBookPanel>
         for (int i = 0; i < tabContent.childCount; i++)
         {
             var btn = tabContent.GetChild(i).GetComponent<Button>();
-            btn.image.overrideSprite = (Sprite)Reses.Load("UI/dbtn_" + Themes.GetThemeByIdx(i).Id);
+            btn.image.overrideSprite = Reses.Load("UI/dbtn_" + Themes.GetThemeByIdx(i).Id);
             // Copy the loop variable so each listener captures its own tab index.
             int idx = i;
             btn.onClick.AddListener(() => { OnBookTabClicked(idx); });

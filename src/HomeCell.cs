@@ -45,7 +45,7 @@ public class HomeCell : PageViewCell
         title.text = theme.Name;
         // Locked free themes get the generic locked card; paid themes keep their own background so
         // the offer is visible.
-        bg.overrideSprite = (Sprite)(isLocked && !theme.IsNeedPay ? Reses.Load("UI/card_h") : theme.Bg);
+        bg.overrideSprite = isLocked && !theme.IsNeedPay ? Reses.Load("UI/card_h") : theme.Bg;
 
         unlockDesc.text = "";
         unlockNum.text = "";
@@ -57,7 +57,7 @@ public class HomeCell : PageViewCell
         {
             icon.gameObject.SetActive(false);
             spIcon.gameObject.SetActive(true);
-            spIcon.skeletonDataAsset = (SkeletonDataAsset)theme.SpIcon;
+            spIcon.skeletonDataAsset = theme.SpIcon;
             spIcon.Initialize(true);
             spIcon.AnimationState.SetAnimation(0, "standby", true);
         }
@@ -65,7 +65,7 @@ public class HomeCell : PageViewCell
         {
             icon.gameObject.SetActive(true);
             spIcon.gameObject.SetActive(false);
-            icon.overrideSprite = (Sprite)theme.Icon;
+            icon.overrideSprite = theme.Icon;
         }
 
         payInfo.gameObject.SetActive(isLocked && theme.IsNeedPay);

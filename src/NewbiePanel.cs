@@ -48,7 +48,7 @@ public class NewbiePanel : PanelBase<NewbiePanel>
             var go = new GameObject();
             var rect = go.AddComponent<RectTransform>();
             var img = go.AddComponent<Image>();
-            img.overrideSprite = (Sprite)Reses.Load("UI/tishi_1");
+            img.overrideSprite = Reses.Load("UI/tishi_1");
             img.type = Image.Type.Sliced;
             rect.sizeDelta = new Vector2(800, img.overrideSprite.texture.height);
             rect.SetParent(homeCell.unlockDesc.transform, false);

@@ -65,7 +65,7 @@ public class NewbieTipPanel : PanelBase<NewbieTipPanel>
                 var bookCell = cell.bookCells[colIdx];
 
                 spIcon.transform.parent.gameObject.SetActive(true);
-                spIcon.skeletonDataAsset = (SkeletonDataAsset)Reses.Instantiate("Spine/Lock_SkeletonData");
+                spIcon.skeletonDataAsset = Reses.Instantiate("Spine/Lock_SkeletonData");
                 spIcon.Initialize(true);
                 // Handler stays subscribed; OnSpineCompleteEvent filters on the "Unlock" animation
                 // name.

@@ -18,7 +18,7 @@ public class PayConfig
         {
             // A positive Price means a video-paid offer, shown as watched count over Price, such
             // as "2/5"; zero or negative shows the store price string from IapId.
-            return Price > 0 ? $"{ListHelper.Get<int>(Caches.info.VideoWatched, Id)}/{Price}".ToString() : IapId.Price;
+            return Price > 0 ? $"{ListHelper.Get<int>(Caches.info.VideoWatched, Id)}/{Price}" : IapId.Price;
         }
     }
 }

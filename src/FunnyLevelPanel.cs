@@ -40,10 +40,9 @@ public class FunnyLevelPanel : PanelBase<FunnyLevelPanel> {
 			return;
 		}
 
-		int lid = levelId;
         int idx = -1;
         // An id of 0 means jump to the first opened level instead of a specific one.
-        if (lid == 0) {
+        if (levelId == 0) {
             for (int i = 0; i < showingLevels.Count; i++) {
 				// Null entries are placeholders for locked paid groups and have no level.
 				if (showingLevels[i] == null) {
@@ -59,7 +58,7 @@ public class FunnyLevelPanel : PanelBase<FunnyLevelPanel> {
 				if (showingLevels[i] == null) {
 					continue;
 				}
-                if (showingLevels[i].Id == lid) {
+                if (showingLevels[i].Id == levelId) {
                     idx = i;
                     break;
                 }

@@ -19,11 +19,9 @@ public class GL_DownloadLogic
 
     public void DownloadVideo(string path)
     {
-        string url = path;
-        string file = _filePath;
-        _file = new FileInfo(file);
+        _file = new FileInfo(_filePath);
         // The coroutine runs on the ad manager because this class is not a MonoBehaviour.
-        Singleton.Instance.m_SmallAdMgr.StartCoroutine(DownFile(url));
+        Singleton.Instance.m_SmallAdMgr.StartCoroutine(DownFile(path));
     }
 
     private IEnumerator DownFile(string url)
@@ -40,8 +38,7 @@ public class GL_DownloadLogic
             else
             {
                 Debug.LogError("~~~广告视频下载成功");
-                byte[] mm = www.downloadHandler.data;
-                CreatFile(mm);
+                CreatFile(www.downloadHandler.data);
                 Singleton.Instance.m_SmallAdMgr.m_WindowAD.VideoDownloadSuccessful();
             }
         }

@@ -89,8 +89,8 @@ public class GL_WindowAD
 
     public void ReportImpression(WA_Impression info)
     {
-        string waImpression = JsonUtility.ToJson(info);
-        Singleton.Instance.m_SmallAdMgr.m_SmallAdWWW.SendPost(EPostType.Impression, waImpression);
+        string jsonText = JsonUtility.ToJson(info);
+        Singleton.Instance.m_SmallAdMgr.m_SmallAdWWW.SendPost(EPostType.Impression, jsonText);
     }
 
     public void ReportClick(WA_Click info)

@@ -32,8 +32,7 @@ public class TipsPanel : PanelBase<TipsPanel>
             tween = null;
         }
 
-        RectTransform rt = root;
-        rt.localScale = Vector3.zero;
+        root.localScale = Vector3.zero;
         content.text = msg;
 
         if (go != null)
@@ -43,40 +42,40 @@ public class TipsPanel : PanelBase<TipsPanel>
             // Below 80% of the screen height the tip sits above the target, otherwise below it
             // minus its own height.
             if (pos.y < Screen.height * 0.8F) pos.y += (1 - trans.pivot.y) * trans.rect.height * trans.localScale.y;
-            else pos.y -= (trans.pivot.y * trans.rect.height * trans.localScale.y + rt.rect.height);
+            else pos.y -= (trans.pivot.y * trans.rect.height * trans.localScale.y + root.rect.height);
             
             // Horizontal third of the screen picks the pivot so the tip grows inward from the
             // screen edge.
             float ft = pos.x / Screen.width;
-            float width = rt.rect.width;
+            float width = root.rect.width;
 
             if (ft < 0.33)
             {
-                rt.pivot = new Vector2(0, 0);
+                root.pivot = new Vector2(0, 0);
                 // Screen positions are shifted by half the screen to match a centre-anchored
                 // parent.
-                rt.anchoredPosition = new Vector2(-width / 2, pos.y - Screen.height / 2);
+                root.anchoredPosition = new Vector2(-width / 2, pos.y - Screen.height / 2);
             }
             else if (ft < 0.66)
             {
-                rt.pivot = new Vector2(0.5F, 0);
-                rt.anchoredPosition = new Vector2(0, pos.y - Screen.height / 2);
+                root.pivot = new Vector2(0.5F, 0);
+                root.anchoredPosition = new Vector2(0, pos.y - Screen.height / 2);
             }
             else
             {
-                rt.pivot = new Vector2(1, 0);
-                rt.anchoredPosition = new Vector2(width / 2, pos.y - Screen.height / 2);
+                root.pivot = new Vector2(1, 0);
+                root.anchoredPosition = new Vector2(width / 2, pos.y - Screen.height / 2);
             }
         }
         else
         {
-            rt.pivot = new Vector2(0.5F, 0.5F);
-            rt.anchoredPosition = new Vector2(0, 0);
+            root.pivot = new Vector2(0.5F, 0.5F);
+            root.anchoredPosition = new Vector2(0, 0);
         }
 
         tween = DOTween.Sequence()
-            .Append(rt.DOScale(1, 0.15F).SetEase(Ease.OutBack))
-            .Append(rt.DOScale(1, 2.0F).OnComplete(Hide));
+            .Append(root.DOScale(1, 0.15F).SetEase(Ease.OutBack))
+            .Append(root.DOScale(1, 2.0F).OnComplete(Hide));
     }
 
     public void OnClicked()

@@ -292,10 +292,10 @@ public class GamePanel : PanelBase<GamePanel>
 			}
         }
 
-		int tempCount = fbx.ball.Cube.transform.childCount;
+		int cubeCount = fbx.ball.Cube.transform.childCount;
 		// The skip button appears 5 s after help once at most one cube remains. Setting
 		// readySkipTick to -1 stops the timer until UpdateUI resets it.
-		if (isHelped && !skipBtn.gameObject.activeSelf && readySkipTick >= 0 && GameControl.Instance.GameState == GameState.Start && tempCount <= 1)
+		if (isHelped && !skipBtn.gameObject.activeSelf && readySkipTick >= 0 && GameControl.Instance.GameState == GameState.Start && cubeCount <= 1)
 		{
 			readySkipTick += Time.deltaTime;
 			if (readySkipTick >= 5 ) {
@@ -304,19 +304,19 @@ public class GamePanel : PanelBase<GamePanel>
 			}
 		}
 
-        if (this.isHelped && tempCount > 0 && tempCount <= 5 && readyShowHelpLight >= 0)
+        if (this.isHelped && cubeCount > 0 && cubeCount <= 5 && readyShowHelpLight >= 0)
         {
             // The 5 s hint timer restarts whenever the remaining cube count changes, so the hint
             // only appears after 5 s without progress.
-            if (this.lastBoxNum != tempCount) {
-                this.lastBoxNum = tempCount;
+            if (this.lastBoxNum != cubeCount) {
+                this.lastBoxNum = cubeCount;
                 readyShowHelpLight = 0;
             }
             readyShowHelpLight += Time.deltaTime;
             if (readyShowHelpLight >= 5) {
 				readyShowHelpLight = -1;
 
-                var box = fbx.ball.Cube.transform.GetChild(Random.Range(0, tempCount));
+                var box = fbx.ball.Cube.transform.GetChild(Random.Range(0, cubeCount));
                 var eff = (Transform)Reses.Instantiate("effect/Prefabs/eff_Tips");
                 // The hint effect is scaled by the ball's collider radius relative to 0.5. For
                 // example, a radius of 0.5 gives scale 1 and a radius of 1 gives scale 2.
@@ -329,7 +329,7 @@ public class GamePanel : PanelBase<GamePanel>
 
         // An empty cube container ends the level. This check runs every frame while the state is
         // Start.
-        if (tempCount == 0) {
+        if (cubeCount == 0) {
 			GameControl.Instance.OnGameFinished();
 		}
 	}

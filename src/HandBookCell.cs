@@ -104,9 +104,9 @@ public class HandBookCell : TableViewCell
             {
                 // Every fragment child is hidden first, so each state below only has to switch on
                 // the pieces it needs.
-                foreach (Transform go in fragInfo.transform)
+                foreach (Transform child in fragInfo.transform)
                 {
-                    go.gameObject.SetActive(false);
+                    child.gameObject.SetActive(false);
                 }
 
                 var num = level.Fragment.Num;

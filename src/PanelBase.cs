@@ -22,10 +22,10 @@ public class PanelBase<T> : PanelBase where T : PanelBase<T>
             if (instance == null || instance.transform.parent == null)
             {
                 var obj = (GameObject)Reses.Instantiate("UI/Prefabs/" + typeof(T).Name);
-                var go = obj.GetComponent<T>(); 
-                go.transform.SetParent(RootCanvas, false);
+                var panel = obj.GetComponent<T>(); 
+                panel.transform.SetParent(RootCanvas, false);
                 obj.SetActive(false);
-                instance = go;
+                instance = panel;
             }
 
             return instance;

@@ -58,13 +58,13 @@ public class PayLevelPanel : PanelBase<PayLevelPanel>
         // not guaranteed since List.Sort is unstable.
         payLevels.Sort((a, b) =>
         {
-            var aThemeIdx = Themes.GetTheme(a.ThemeId);
-            var bThemeIdx = Themes.GetTheme(b.ThemeId);
-            if(aThemeIdx.IsNeedPay != bThemeIdx.IsNeedPay)
+            var aTheme = Themes.GetTheme(a.ThemeId);
+            var bTheme = Themes.GetTheme(b.ThemeId);
+            if(aTheme.IsNeedPay != bTheme.IsNeedPay)
             {
-                return bThemeIdx.IsNeedPay.CompareTo(aThemeIdx.IsNeedPay);
+                return bTheme.IsNeedPay.CompareTo(aTheme.IsNeedPay);
             }
-            return aThemeIdx.Index.CompareTo(bThemeIdx.Index);
+            return aTheme.Index.CompareTo(bTheme.Index);
         });
 
         tableView.ReloadData(payLevels.Count);

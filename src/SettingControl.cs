@@ -5,18 +5,18 @@ using UnityEngine;
 /// </summary>
 public class SettingControl : MonoBehaviour
 {
-    private SettingPanel settlePanel;
+    private SettingPanel settingPanel;
 
     void Start()
     {
-        settlePanel = Instantiate(Reses.Load<SettingPanel>("UI/Prefabs/SettingPanel"), transform, false);
+        settingPanel = Instantiate(Reses.Load<SettingPanel>("UI/Prefabs/SettingPanel"), transform, false);
     }
 
     public void OnSettingClicked()
     {
         AudioManager.PlayEffect("Sound/sound001");
-        // Start must have run first, or settlePanel is still null.
-        if (settlePanel.gameObject.activeSelf) settlePanel.Hide();
-        else settlePanel.Show();
+        // Start must have run first, or settingPanel is still null.
+        if (settingPanel.gameObject.activeSelf) settingPanel.Hide();
+        else settingPanel.Show();
     }
 }

@@ -18,8 +18,8 @@ public class SettingPanel : MonoBehaviour
     /// </summary>
     private float lastTick;
 
-    private float t1 = 0.15F;
-    private float t2 = 0.1F;
+    private float overshootTime = 0.15F;
+    private float settleTime = 0.1F;
     /// <summary>
     /// Elapsed open-animation time; negative means no animation is running.
     /// </summary>
@@ -55,16 +55,16 @@ public class SettingPanel : MonoBehaviour
         if (showTick >= 0)
         {
             showTick += Time.deltaTime;
-            // The vertical scale overshoots to 1.2 in t1 (0.15s) and eases back to 1 in t2 (0.1s);
-            // Sqrt makes each half fast at first.
-            if (showTick < t1)
+            // The vertical scale overshoots to 1.2 in overshootTime (0.15s) and eases back to 1 in
+            // settleTime (0.1s); Sqrt makes each half fast at first.
+            if (showTick < overshootTime)
             {
-                float f = showTick / t1;
+                float f = showTick / overshootTime;
                 root.transform.localScale = new Vector3(1, Mathf.Lerp(0, 1.2F, Mathf.Sqrt(f)), 1);
             }
-            else if (showTick < t1 + t2)
+            else if (showTick < overshootTime + settleTime)
             {
-                float f = (showTick - t1) / t2;
+                float f = (showTick - overshootTime) / settleTime;
                 root.transform.localScale = new Vector3(1, Mathf.Lerp(1.2F, 1, Mathf.Sqrt(f)), 1);
             }
             else

@@ -46,17 +46,17 @@ public class TipsPanel : PanelBase<TipsPanel>
             
             // Horizontal third of the screen picks the pivot so the tip grows inward from the
             // screen edge.
-            float ft = pos.x / Screen.width;
+            float xRatio = pos.x / Screen.width;
             float width = root.rect.width;
 
-            if (ft < 0.33)
+            if (xRatio < 0.33)
             {
                 root.pivot = new Vector2(0, 0);
                 // Screen positions are shifted by half the screen to match a centre-anchored
                 // parent.
                 root.anchoredPosition = new Vector2(-width / 2, pos.y - Screen.height / 2);
             }
-            else if (ft < 0.66)
+            else if (xRatio < 0.66)
             {
                 root.pivot = new Vector2(0.5F, 0);
                 root.anchoredPosition = new Vector2(0, pos.y - Screen.height / 2);
